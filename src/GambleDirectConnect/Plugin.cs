@@ -15,19 +15,10 @@ namespace GambleDirectConnect
             Logger.LogInfo("Мод Gamble Direct Connect (Исправленная графика) успешно загружен!");
         }
 
-        private void Update()
-        {
-            if (Input.GetKeyUp(KeyCode.F4))
-            {
-                showMenu = !showMenu;
-            }
-        }
-
         private void OnGUI()
         {
-            // F4 is toggled both here and in Update; if both see the same key release the menu
-            // flips twice and stays unchanged. Use() only stops later OnGUI handlers from seeing
-            // this event.
+            // F4 is read from the KeyUp event, which arrives whichever input system the game uses.
+            // Use() only stops later OnGUI handlers from seeing this event.
             if (Event.current != null && Event.current.isKey && Event.current.keyCode == KeyCode.F4 && Event.current.type == EventType.KeyUp)
             {
                 showMenu = !showMenu;

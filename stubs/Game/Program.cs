@@ -48,9 +48,7 @@ namespace Game
                 : words[0] == "type" ? new Event { type = EventType.KeyDown, text = words[1] }
                 : words[0] == "click" ? new Event { type = EventType.MouseUp, text = words[1] }
                 : null;
-            Input.keyUp = input?.keyCode ?? KeyCode.None;
             plugins.ForEach(plugin => Call(plugin, "Update"));
-            Input.keyUp = KeyCode.None;
             foreach (Event current in new[] { input, new Event { type = EventType.Repaint } })
             {
                 if (current == null) continue;

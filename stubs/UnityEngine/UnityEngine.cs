@@ -10,14 +10,6 @@ namespace UnityEngine
 
     public enum EventType { KeyDown, KeyUp, MouseUp, Repaint, Used }
 
-    public static class Input
-    {
-        /// <summary>The stand-in's own: the key that the game released in this frame.</summary>
-        public static KeyCode keyUp;
-
-        public static bool GetKeyUp(KeyCode key) => key == keyUp;
-    }
-
     public class Event
     {
         public static Event current;
