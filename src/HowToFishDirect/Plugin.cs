@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Runtime.InteropServices;
+using Mirror;
 
 namespace HowToFishDirect
 {
@@ -223,7 +224,19 @@ namespace HowToFishDirect
             Application.Run(form);
         }
 
-        void ExecuteCreateRoom() { Logger.LogInfo("Вызов из внешнего окна: Создание комнаты..."); }
-        void ExecuteJoinRoom(string ip) { Logger.LogInfo($"Вызов из внешнего окна: Подключение к IP {ip}..."); }
+        void ExecuteCreateRoom()
+        {
+            if (NetworkManager.singleton == null) return;
+            Logger.LogInfo("Вызов из внешнего окна: Создание комнаты...");
+            NetworkManager.singleton.StartHost();
+        }
+
+        void ExecuteJoinRoom(string ip)
+        {
+            if (NetworkManager.singleton == null) return;
+            Logger.LogInfo($"Вызов из внешнего окна: Подключение к IP {ip}...");
+            NetworkManager.singleton.networkAddress = ip;
+            NetworkManager.singleton.StartClient();
+        }
     }
 }
