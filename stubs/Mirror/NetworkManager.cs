@@ -29,13 +29,13 @@ namespace Mirror
                 return;
             }
             Console.WriteLine($"[Mirror] Server started on port {port}");
-            Accept(server);
+            _ = Accept(server);
             Connect("127.0.0.1");
         }
 
         public void StartClient() => Connect(networkAddress);
 
-        private async void Accept(TcpListener server)
+        private async Task Accept(TcpListener server)
         {
             while (true)
             {
