@@ -59,6 +59,15 @@ public class HowToFishDirectTests : IDisposable
     }
 
     [Fact]
+    public void ClickOnTheCreateRoomTitleCreatesTheRoomToo()
+    {
+        NetworkManager.singleton = null;
+        Click("Create Room");
+        Program.Frame(plugins, "");
+        Assert.Equal("• Hosting...", Status());
+    }
+
+    [Fact]
     public void JoinConnectsToTheTypedAddress()
     {
         NetworkManager.singleton = new NetworkManager { port = 7804 };

@@ -44,6 +44,8 @@ namespace HowToFishDirect
             // Windows Forms needs a single-threaded apartment. Without this, clipboard and
             // drag-and-drop calls in the text box can fail.
             uiThread.SetApartmentState(ApartmentState.STA);
+            // A background thread, so an open window does not keep the process alive when the game quits.
+            uiThread.IsBackground = true;
             uiThread.Start();
         }
 
@@ -68,6 +70,7 @@ namespace HowToFishDirect
                 {
                     CreateParams cp = base.CreateParams;
                     // WS_EX_NOACTIVATE keeps clicks from pulling focus away from the game.
+                    // Only a press on the address box activates the window, so that it takes keystrokes.
                     // WS_EX_TOOLWINDOW keeps the window off the taskbar and Alt+Tab.
                     cp.ExStyle |= 0x08000000 | 0x00000080;
                     return cp;
@@ -153,13 +156,16 @@ namespace HowToFishDirect
 
             // Only sets the request flag. The actual work happens on the next Update on the game
             // thread.
-            hostPanel.Click += (s, e) => {
+            EventHandler createRoom = (s, e) => {
                 shouldCreateRoom = true;
                 lblStatus.Text = "• Hosting...";
             };
+            hostPanel.Click += createRoom;
 
             Panel hostAccent = new Panel { Dock = DockStyle.Left, Width = 4, BackColor = Color.Green };
             hostPanel.Controls.Add(hostAccent);
+            // The card's labels and accent take the clicks that land on them, so they create the room too.
+            foreach (Control child in hostPanel.Controls) child.Click += createRoom;
 
             Panel joinPanel = new Panel { Left = 20, Top = 185, Width = 345, Height = 85, BackColor = Color.FromArgb(28, 35, 48) };
             Label lblJoinTitle = new Label { Text = "Join Room", ForeColor = Color.White, Font = new Font("Segoe UI", 10, FontStyle.Bold), Left = 15, Top = 10, AutoSize = true };
@@ -174,6 +180,7 @@ namespace HowToFishDirect
                 ForeColor = Color.White, 
                 BorderStyle = BorderStyle.FixedSingle 
             };
+            txtIP.MouseDown += (s, e) => form.Activate();
 
             Button btnJoin = new Button
             {
