@@ -18,7 +18,7 @@ public class HowToFishDirectTests : IDisposable
 
     public HowToFishDirectTests()
     {
-        for (int tries = 0; tries < 100 && (window == null || !window.IsHandleCreated); tries++)
+        for (int tries = 0; tries < 100 && (window == null || !window.IsHandleCreated || !window.InvokeRequired); tries++)
         {
             Thread.Sleep(50);
             window = Application.OpenForms.Cast<Form>().LastOrDefault();
